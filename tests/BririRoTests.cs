@@ -101,4 +101,33 @@ public class BririRoTests
         Device(finger);
         Assert.Equal("3" + Template(finger), control.getNFIQTemplate());
     }
+
+    [Fact]
+    public void MatchFingerTemplate()
+    {
+        string a = Template(Finger(4)), b = Template(Finger(5));
+        Assert.Equal("1", control.matchFingerTemplate(a, a));
+        Assert.Equal("0", control.matchFingerTemplate(a, b));
+    }
+
+    [Fact]
+    public void CaptureNFIQ()
+    {
+        byte[] finger = Finger(6);
+        string a = Template(finger), b = Template(Finger(7));
+        Device(finger);
+        Assert.Equal("3" + a, control.captureNFIQ("#", "|"));
+        Assert.Equal("3" + a, control.captureNFIQ(a, "|" + b));
+        Assert.Equal("Error:-201", control.captureNFIQ(b, "|"));
+        Assert.Equal("Error:-202", control.captureNFIQ("#", "|" + b + "|" + a));
+        Assert.Equal("Error:-202", control.captureNFIQ(a, "|" + b + "|" + a));
+        Assert.Equal("Error:-201", control.captureNFIQ(b, "|" + a));
+    }
+
+    [Fact]
+    public void ZMatch()
+    {
+        Device(Finger(8));
+        Assert.Equal("initresult=0 , cResult=0 , Score=20000", control.z_Match());
+    }
 }
