@@ -6,13 +6,19 @@ using Xunit;
 /// Each test creates the control as the hosting page does and calls it. The scanner is the folder that
 /// TCS3M_DEVICE names, laid out by the test as stubs/FingerPrintAPI_TCS3M.c reads it.
 /// </summary>
-public class BririRoTests
+public class BririRoTests : IDisposable
 {
     private readonly BririRo.BririRo control = new BririRo.BririRo();
+    private readonly string devices = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 
-    private static string Device(byte[] finger, string version = "3.0")
+    public void Dispose()
     {
-        string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        if (Directory.Exists(devices)) Directory.Delete(devices, true);
+    }
+
+    private string Device(byte[] finger, string version = "3.0")
+    {
+        string folder = Path.Combine(devices, Path.GetRandomFileName());
         Directory.CreateDirectory(folder);
         File.WriteAllText(Path.Combine(folder, "version"), version + "\n");
         File.WriteAllText(Path.Combine(folder, "make"), "Gartano\n");
