@@ -255,7 +255,7 @@ namespace BririRo
             byte[] DataPath = new byte[2048];
             byte[] PassWordparam = PassWord;
             int[] Parameter = new int[64];
-            byte[] Message = PassWord;
+            byte[] Message = new byte[2048];
             int init = FingerPrintAPI.COGENT_BIOSDK710_INIT_MATCH(DataPath, PassWordparam, Parameter, Message);
             int cResult = FingerPrintAPI.COGENT_BIOSDK710_MATCH_TEMPLATE(Convert.FromBase64String(strTemplate), Convert.FromBase64String(strTemplate1), Convert.FromBase64String(strTemplate).Length, Convert.FromBase64String(strTemplate1).Length, ref Score, Message);
 

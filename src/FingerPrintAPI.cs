@@ -68,9 +68,8 @@ namespace BririRo
             byte[] DataPath = new byte[2048];
             byte[] PassWordparam = PassWord;
             int[] Parameter = new int[64];
-            // Message shares the same array as the password parameter, so the native side receives
-            // one buffer for both.
-            byte[] Message = PassWord;
+            // The native calls write their status text into Message.
+            byte[] Message = new byte[2048];
             double Score = 0;
             int rtnValue = 0;
 
