@@ -49,8 +49,8 @@ namespace BririRo
         #endregion
 
         /// <summary>
-        /// Returns 1 for a match, 0 for no match, the INIT error code if initialisation fails, or 5
-        /// if an exception escapes the native calls.
+        /// Returns 1 for a match, 0 for no match, the INIT error code (-1 for a code of 1) if
+        /// initialisation fails, or 5 if an exception escapes the native calls.
         /// </summary>
         public static int MatchTemplate(byte[] refernceTemplate,byte[] claimedTemplate, int refernceTemplateLength ,int claimedTemplateLength)
         {
@@ -98,9 +98,9 @@ namespace BririRo
 
                 else
                 {
-                    // A failed INIT passes its own code through, which callers read with the same
-                    // meanings as the match results.
-                    rtnValue = init;
+                    // A failed INIT passes its own code through, but a code of 1 would read as a
+                    // match, so it is given as -1.
+                    rtnValue = init == 1 ? -1 : init;
                 }
             }
             catch (Exception ex)
