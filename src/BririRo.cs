@@ -264,7 +264,7 @@ namespace BririRo
         /// <summary>
         /// "#" for sameFingerTemplate means there is no earlier print of this finger, and "|" for
         /// OtherTemplates means there are no other fingers. Returns the quality-prefixed template,
-        /// "Error:-201" if it does not match the same finger, "Error:-202" if it matches another
+        /// "Error:-201" if it is not matched to the same finger, "Error:-202" if it matches another
         /// finger, or the capture error text.
         /// </summary>
         public string captureNFIQ(string sameFingerTemplate,string OtherTemplates)
@@ -303,7 +303,7 @@ namespace BririRo
                     res = strTemplate;
                     string trimTemplate = strTemplate.Substring(1, strTemplate.Length - 1);
                     string res1 = matchFingerTemplate(trimTemplate, sameFingerTemplate);
-                    if (res1 == "0")
+                    if (res1 != "1")
                     {
                         res = "Error:-201";
                     }
@@ -314,7 +314,7 @@ namespace BririRo
                     string trimTemplate = strTemplate.Substring(1, strTemplate.Length - 1);
                     bool flag = true;
                     string res2 = matchFingerTemplate(trimTemplate, sameFingerTemplate);
-                    if (res2 == "0")
+                    if (res2 != "1")
                     {
                         res = "Error:-201";
                         flag = false;
