@@ -20,10 +20,10 @@ namespace BririRo
         [DllImport("FingerPrintAPI_TCS3M.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
         public static extern int GetCapturedImageandTemplateEx([MarshalAs(UnmanagedType.LPArray)]byte[] Image, ref Int32 ImageLen, [MarshalAs(UnmanagedType.LPArray)] byte[] Template, ref Int32 TemplateLen, int FLAGS, ref Int32 SDKError);
 
-        [DllImport("FingerPrintAPI_TCS3M.dll")]
+        [DllImport("FingerPrintAPI_TCS3M.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern int CloseDevice(ref Int32 SDKError);
 
-        [DllImport("FingerPrintAPI_TCS3M.dll")]
+        [DllImport("FingerPrintAPI_TCS3M.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern int FreeMemory();
         [DllImport("FingerPrintAPI_TCS3M.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
         public static extern int GetDeviceSerialNumber(StringBuilder DeviceSerialNumber, ref Int32 SDKError);
