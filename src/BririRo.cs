@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using BririRo;
 
 
 namespace BririRo
@@ -105,8 +104,7 @@ namespace BririRo
             string sdkInit;
             int time_out = 30;
             string image = "";
-            byte[] freshnessFactor = null;
-            freshnessFactor = Encoding.ASCII.GetBytes("123456");
+            byte[] freshnessFactor = Encoding.ASCII.GetBytes("123456");
             // Initial value only; CaptureSample overwrites it with the NFIQ score through the ref
             // argument.
             Int32 quality = 5;
@@ -136,8 +134,7 @@ namespace BririRo
         /// </summary>
         public string getTemplate()
         {
-            string image = "";
-            image = getCatureImageOrTemplate(2);
+            string image = getCatureImageOrTemplate(2);
             if (image.Length <= 2) image = "Error:" + image;
             return image;
         }
@@ -151,8 +148,7 @@ namespace BririRo
             string sdkInit;
             int time_out = 30;
             string image = "";
-            byte[] freshnessFactor = null;
-            freshnessFactor = Encoding.ASCII.GetBytes("123456");
+            byte[] freshnessFactor = Encoding.ASCII.GetBytes("123456");
             Int32 quality = 5;
             sdkInit = initialize();
             if (sdkInit == "1")
@@ -194,7 +190,7 @@ namespace BririRo
                     // The first 52 bytes of the image are dropped before encoding, so the base64
                     // covers only the rest.
                     byte[] smallerArray = new byte[testResult.Length - 52];
-                    System.Array.Copy(testResult, 52, smallerArray, 0, smallerArray.Length);
+                    Array.Copy(testResult, 52, smallerArray, 0, smallerArray.Length);
                     return Convert.ToBase64String(smallerArray);
                 }
                 else if (iflagImgTemp == 2 && TemplateLength.ToString().Length > 1)
@@ -204,7 +200,7 @@ namespace BririRo
                     // The first 6 bytes of the template are dropped; templates stored and matched
                     // elsewhere are in this shortened form.
                     byte[] smallerArray = new byte[testResult.Length - 6];
-                    System.Array.Copy(testResult, 6, smallerArray, 0, smallerArray.Length);
+                    Array.Copy(testResult, 6, smallerArray, 0, smallerArray.Length);
                     return Convert.ToBase64String(smallerArray);
                 }
                 else return "2";
@@ -218,8 +214,7 @@ namespace BririRo
             string sdkInit;
             int time_out = 30;
             string image = "";
-            byte[] freshnessFactor = null;
-            freshnessFactor = Encoding.ASCII.GetBytes("123456");
+            byte[] freshnessFactor = Encoding.ASCII.GetBytes("123456");
             Int32 quality = 5;
             sdkInit = initialize();
             if (sdkInit == "1")
@@ -253,10 +248,9 @@ namespace BririRo
             byte[] PassWord = new byte[Password.Length * 2];
             Buffer.BlockCopy(Password.ToCharArray(), 0, PassWord, 0, PassWord.Length);
             byte[] DataPath = new byte[2048];
-            byte[] PassWordparam = PassWord;
             int[] Parameter = new int[64];
             byte[] Message = new byte[2048];
-            int init = FingerPrintAPI.COGENT_BIOSDK710_INIT_MATCH(DataPath, PassWordparam, Parameter, Message);
+            int init = FingerPrintAPI.COGENT_BIOSDK710_INIT_MATCH(DataPath, PassWord, Parameter, Message);
             int cResult = FingerPrintAPI.COGENT_BIOSDK710_MATCH_TEMPLATE(Convert.FromBase64String(strTemplate), Convert.FromBase64String(strTemplate1), Convert.FromBase64String(strTemplate).Length, Convert.FromBase64String(strTemplate1).Length, ref Score, Message);
 
             return "initresult=" + init + " , cResult=" + cResult + " , Score=" + Score.ToString();
@@ -348,10 +342,8 @@ namespace BririRo
         {
             Int32 quality = 0;
             string rtnStr = "";
-            byte[] strEnrollTemplateByte = null;
-            strEnrollTemplateByte = Convert.FromBase64String(strEnrollTemplate);
-            byte[] strVerifyTemplateByte = null;
-            strVerifyTemplateByte = Convert.FromBase64String(strVerifytempalte);
+            byte[] strEnrollTemplateByte = Convert.FromBase64String(strEnrollTemplate);
+            byte[] strVerifyTemplateByte = Convert.FromBase64String(strVerifytempalte);
 
             try
             {                 

@@ -54,7 +54,6 @@ namespace BririRo
         /// </summary>
         public static int MatchTemplate(byte[] refernceTemplate,byte[] claimedTemplate, int refernceTemplateLength ,int claimedTemplateLength)
         {
-            int result;
             string Password = "";
             // Two bytes per UTF-16 char, so the byte array is exactly as long as the copied
             // characters.
@@ -66,7 +65,6 @@ namespace BririRo
             int errorFlag = 5;
             // Fixed-size buffers handed to the native initialiser.
             byte[] DataPath = new byte[2048];
-            byte[] PassWordparam = PassWord;
             int[] Parameter = new int[64];
             // The native calls write their status text into Message.
             byte[] Message = new byte[2048];
@@ -79,7 +77,7 @@ namespace BririRo
 
             try
             {
-                init = FingerPrintAPI.COGENT_BIOSDK710_INIT_MATCH(DataPath, PassWordparam, Parameter, Message);
+                init = FingerPrintAPI.COGENT_BIOSDK710_INIT_MATCH(DataPath, PassWord, Parameter, Message);
 
                 if (init == noError)
                 {
@@ -103,7 +101,7 @@ namespace BririRo
                     rtnValue = init == 1 ? -1 : init;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 rtnValue = errorFlag;
             }
