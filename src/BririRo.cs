@@ -113,7 +113,7 @@ namespace BririRo
             {
                 // If the capture reports an SDK error, image stays empty and an empty string is
                 // returned, not an "Error:" text.
-                FingerPrintAPI.CaptureSample(time_out, 0, freshnessFactor, 6, ref quality, ref SDKError);
+                FingerPrintAPI.CaptureSample(time_out, 0, freshnessFactor, freshnessFactor.Length, ref quality, ref SDKError);
                 if (SDKError == 0)
                 {
                     image = getCatureImageOrTemplate(1);
@@ -153,7 +153,7 @@ namespace BririRo
             sdkInit = initialize();
             if (sdkInit == "1")
             {
-                FingerPrintAPI.CaptureSample(time_out, 0, freshnessFactor, 6, ref quality, ref SDKError);
+                FingerPrintAPI.CaptureSample(time_out, 0, freshnessFactor, freshnessFactor.Length, ref quality, ref SDKError);
                 if (SDKError == 0)
                 {
                     image = getCatureImageOrTemplate(2);
@@ -219,7 +219,7 @@ namespace BririRo
             sdkInit = initialize();
             if (sdkInit == "1")
             {
-                FingerPrintAPI.CaptureSample(time_out, 0, freshnessFactor, 6, ref quality, ref SDKError);
+                FingerPrintAPI.CaptureSample(time_out, 0, freshnessFactor, freshnessFactor.Length, ref quality, ref SDKError);
                 if (SDKError == 0)
                 {
                     image = getCatureImageOrTemplate(2);
