@@ -95,7 +95,7 @@ namespace BririRo
         }
 
         /// <summary>
-        /// #. Capture Image and template
+        /// Capture Image and template
         /// </summary>
         /// <returns>string starts with "Error or base64 string"</returns>
         public string capture()
@@ -130,7 +130,7 @@ namespace BririRo
         }
 
         /// <summary>
-        /// #. Get already present capture image and template
+        /// Get already present capture image and template
         /// </summary>
         public string getTemplate()
         {
