@@ -24,11 +24,11 @@ namespace BririRo
         /// </summary>
         public string initialize()
         {
-            Int32 current = 0;
+            Int32 isConnected = 0;
             Int32 SDKError = 0;
             string sdkResult = "0";
-            FingerPrintAPI.IsDeviceConnected(ref current, ref SDKError);
-            if (current == 1 && SDKError == 0)
+            FingerPrintAPI.IsDeviceConnected(ref isConnected, ref SDKError);
+            if (isConnected == 1 && SDKError == 0)
             {
                 SDKError = 0;
                 StringBuilder DeviceVersion = new StringBuilder(64);
@@ -185,22 +185,22 @@ namespace BririRo
                 // e.g. 10 or more bytes; a single-digit length is treated as nothing captured.
                 if (iflagImgTemp == 1 && ImageLength.ToString().Length > 1)
                 {
-                    byte[] testResult = new byte[ImageLength];
-                    Buffer.BlockCopy(Image, 0, testResult, 0, ImageLength);
+                    byte[] captured = new byte[ImageLength];
+                    Buffer.BlockCopy(Image, 0, captured, 0, ImageLength);
                     // The first 52 bytes of the image are dropped before encoding, so the base64
                     // covers only the rest.
-                    byte[] smallerArray = new byte[testResult.Length - 52];
-                    Array.Copy(testResult, 52, smallerArray, 0, smallerArray.Length);
+                    byte[] smallerArray = new byte[captured.Length - 52];
+                    Array.Copy(captured, 52, smallerArray, 0, smallerArray.Length);
                     return Convert.ToBase64String(smallerArray);
                 }
                 else if (iflagImgTemp == 2 && TemplateLength.ToString().Length > 1)
                 {
-                    byte[] testResult = new byte[TemplateLength];
-                    Buffer.BlockCopy(Template, 0, testResult, 0, TemplateLength);
+                    byte[] captured = new byte[TemplateLength];
+                    Buffer.BlockCopy(Template, 0, captured, 0, TemplateLength);
                     // The first 6 bytes of the template are dropped; templates stored and matched
                     // elsewhere are in this shortened form.
-                    byte[] smallerArray = new byte[testResult.Length - 6];
-                    Array.Copy(testResult, 6, smallerArray, 0, smallerArray.Length);
+                    byte[] smallerArray = new byte[captured.Length - 6];
+                    Array.Copy(captured, 6, smallerArray, 0, smallerArray.Length);
                     return Convert.ToBase64String(smallerArray);
                 }
                 else return "2";
@@ -340,32 +340,32 @@ namespace BririRo
         /// </summary>
         public string matchFingerTemplate(string strEnrollTemplate, string strVerifytempalte)
         {
-            Int32 quality = 0;
+            Int32 matchResult = 0;
             string rtnStr = "";
             byte[] strEnrollTemplateByte = Convert.FromBase64String(strEnrollTemplate);
             byte[] strVerifyTemplateByte = Convert.FromBase64String(strVerifytempalte);
 
             try
             {                 
-                quality = FingerPrintAPI.MatchTemplate(strEnrollTemplateByte, strVerifyTemplateByte,strEnrollTemplateByte.Length, strVerifyTemplateByte.Length);
+                matchResult = FingerPrintAPI.MatchTemplate(strEnrollTemplateByte, strVerifyTemplateByte,strEnrollTemplateByte.Length, strVerifyTemplateByte.Length);
 
-                if (quality == 1)
+                if (matchResult == 1)
                 {
                     rtnStr = "1";
                 }
-                else if (quality == 0)
+                else if (matchResult == 0)
                 {
                     rtnStr = "0";
                 }
-                else if (quality == -2)
+                else if (matchResult == -2)
                 {
                     rtnStr = "Error:-2";
                 }
-                else if (quality == -3)
+                else if (matchResult == -3)
                 {
                     rtnStr = "Error : Invalid input function parameters";
                 }
-                else if (quality == 5)
+                else if (matchResult == 5)
                 {
                     rtnStr = "Error : Unhandled Exception";
                 }
