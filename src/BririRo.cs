@@ -190,7 +190,7 @@ namespace BririRo
                     // The first 52 bytes of the image are dropped before encoding, so the base64
                     // covers only the rest.
                     byte[] smallerArray = new byte[captured.Length - 52];
-                    Array.Copy(captured, 52, smallerArray, 0, smallerArray.Length);
+                    System.Array.Copy(captured, 52, smallerArray, 0, smallerArray.Length);
                     return Convert.ToBase64String(smallerArray);
                 }
                 else if (iflagImgTemp == 2 && TemplateLength.ToString().Length > 1)
@@ -200,7 +200,7 @@ namespace BririRo
                     // The first 6 bytes of the template are dropped; templates stored and matched
                     // elsewhere are in this shortened form.
                     byte[] smallerArray = new byte[captured.Length - 6];
-                    Array.Copy(captured, 6, smallerArray, 0, smallerArray.Length);
+                    System.Array.Copy(captured, 6, smallerArray, 0, smallerArray.Length);
                     return Convert.ToBase64String(smallerArray);
                 }
                 else return "2";
@@ -258,7 +258,7 @@ namespace BririRo
         /// <summary>
         /// "#" for sameFingerTemplate means there is no earlier print of this finger, and "|" for
         /// OtherTemplates means there are no other fingers. Returns the quality-prefixed template,
-        /// "Error:-201" if it is not matched to the same finger, "Error:-202" if it matches another
+        /// "Error:-201" if it does not match the same finger, "Error:-202" if it matches another
         /// finger, or the capture error text.
         /// </summary>
         public string captureNFIQ(string sameFingerTemplate,string OtherTemplates)
